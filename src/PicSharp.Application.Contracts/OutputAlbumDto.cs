@@ -1,0 +1,10 @@
+using System;
+
+namespace PicSharp.Application.Contacts
+{
+    public class OutputAlbumDto
+    {
+        public Guid Id { get; set; }
+        public string AlbumName { get; set; }
+    }
+}
