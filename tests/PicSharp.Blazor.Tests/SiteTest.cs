@@ -5,11 +5,13 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
 using PicSharp.ApiStub;
+using PicSharp.Application.Contacts;
 using PicSharp.Blazor;
 using PicSharp.Blazor.Services;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Threading;
 using System.Threading.Tasks;
@@ -65,6 +67,30 @@ namespace PicSharp.Blazor.Tests
             var token = (await login.Content.ReadFromJsonAsync<Dictionary<string, object>>())["tokenContent"].ToString();
             Browser.Storage["access_token"] = token;
             return token;
+        }
+
+        /// <summary>
+        /// Uploads pictures into the user's first album through the API, as the upload area does.
+        /// </summary>
+        protected async Task<string> Upload(string token, int count)
+        {
+            var client = Api.CreateClient();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("bearer", token);
+            var album = (await client.GetFromJsonAsync<List<OutputAlbumDto>>("api/app/album"))[0];
+            var form = new MultipartFormDataContent();
+            for (var i = 0; i < count; i++)
+            {
+                form.Add(new ByteArrayContent(new byte[] { 1, 2, (byte)i }) { Headers = { ContentType = new MediaTypeHeaderValue("image/png") } }, "imgs", $"{i}.png");
+            }
+            var answer = await client.PostAsync($"uploadimgs/{album.Id}", form);
+            return await answer.Content.ReadAsStringAsync();
+        }
+
+        protected async Task<int> PicsNum(string token)
+        {
+            var client = Api.CreateClient();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("bearer", token);
+            return await client.GetFromJsonAsync<int>("api/app/pic/count?Page=1&PageSize=10");
         }
 
         protected override void Dispose(bool disposing)
