@@ -40,7 +40,8 @@ namespace PicSharp.Blazor.Tests
 
             HeaderButton(site, "登出").Click();
 
-            Assert.Empty(Browser.Storage);
+            // The album page may still be loading, so the click can wait for its turn.
+            site.WaitForAssertion(() => Assert.Empty(Browser.Storage));
             Assert.DoesNotContain("display:none", StyleOf(site, "登录"));
             Assert.Contains("display:none", StyleOf(site, "登出"));
             Assert.Equal("http://localhost/", Navigation.Uri);

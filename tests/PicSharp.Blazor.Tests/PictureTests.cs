@@ -14,7 +14,7 @@ namespace PicSharp.Blazor.Tests
             var token = await SignIn();
             var site = Open("/");
             HeaderButton(site, "上传").Click();
-            site.Find(".ant-drawer .ant-select-arrow").Click();
+            site.WaitForElement(".ant-drawer .ant-select-arrow").Click();
             var option = site.WaitForComponent<SimpleSelectOption>().Instance;
             Assert.Equal("默认相册", option.Label);
 

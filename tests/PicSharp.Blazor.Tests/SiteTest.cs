@@ -69,13 +69,19 @@ namespace PicSharp.Blazor.Tests
             return token;
         }
 
+        private HttpClient ApiClient(string token)
+        {
+            var client = Api.CreateClient();
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("bearer", token);
+            return client;
+        }
+
         /// <summary>
         /// Uploads pictures into the user's first album through the API, as the upload area does.
         /// </summary>
         protected async Task<string> Upload(string token, int count)
         {
-            var client = Api.CreateClient();
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("bearer", token);
+            var client = ApiClient(token);
             var album = (await client.GetFromJsonAsync<List<OutputAlbumDto>>("api/app/album"))[0];
             var form = new MultipartFormDataContent();
             for (var i = 0; i < count; i++)
@@ -88,9 +94,7 @@ namespace PicSharp.Blazor.Tests
 
         protected async Task<int> PicsNum(string token)
         {
-            var client = Api.CreateClient();
-            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("bearer", token);
-            return await client.GetFromJsonAsync<int>("api/app/pic/count?Page=1&PageSize=10");
+            return await ApiClient(token).GetFromJsonAsync<int>("api/app/pic/count?Page=1&PageSize=10");
         }
 
         protected override void Dispose(bool disposing)
