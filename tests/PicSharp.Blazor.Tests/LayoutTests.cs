@@ -40,7 +40,6 @@ namespace PicSharp.Blazor.Tests
 
             HeaderButton(site, "登出").Click();
 
-            // The album page may still be loading, so the click can wait for its turn.
             site.WaitForAssertion(() => Assert.Empty(Browser.Storage));
             Assert.DoesNotContain("display:none", StyleOf(site, "登录"));
             Assert.Contains("display:none", StyleOf(site, "登出"));
@@ -52,7 +51,7 @@ namespace PicSharp.Blazor.Tests
         {
             var site = Open("/");
             HeaderButton(site, "API").Click();
-            Assert.Equal(new[] { PicUrl + "/swagger" }, Browser.Opened);
+            site.WaitForAssertion(() => Assert.Equal(new[] { PicUrl + "/swagger" }, Browser.Opened));
         }
 
         [Fact]

@@ -63,7 +63,7 @@ namespace PicSharp.Blazor.Tests
             site.WaitForAssertion(() => Assert.Single(site.FindAll(".picall")));
 
             site.FindAll(".picbtn button")[0].Click();
-            Assert.Equal(new[] { PicUrl + path }, Browser.Clipboard);
+            site.WaitForAssertion(() => Assert.Equal(new[] { PicUrl + path }, Browser.Clipboard));
             site.WaitForAssertion(() => Assert.Contains("已复制至剪贴板！", site.Find(".ant-message").TextContent));
 
             site.FindAll(".picbtn button")[1].Click();
