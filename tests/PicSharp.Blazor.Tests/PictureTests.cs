@@ -67,7 +67,7 @@ namespace PicSharp.Blazor.Tests
             site.WaitForAssertion(() => Assert.Contains("已复制至剪贴板！", site.Find(".ant-message").TextContent));
 
             site.FindAll(".picbtn button")[1].Click();
-            site.WaitForAssertion(async () => Assert.Equal(0, await PicsNum(token)));
+            await site.WaitForAssertionAsync(async () => Assert.Equal(0, await PicsNum(token)));
         }
     }
 }
