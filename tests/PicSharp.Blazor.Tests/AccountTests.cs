@@ -1,4 +1,8 @@
 using Bunit;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using System.Collections.Generic;
+using System.Net.Http;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -63,6 +67,20 @@ namespace PicSharp.Blazor.Tests
             Submit(site, "carol", "wrong");
             site.WaitForAssertion(() => Assert.Contains("用户名密码错误", site.Find(".ant-notification-notice").TextContent));
             Assert.Empty(Browser.Storage);
+        }
+
+        [Fact]
+        public void An_unreachable_api_shows_an_error_and_stops_the_login_spinner()
+        {
+            Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+            {
+                ["RemoteServices:PicSharp:BaseUrl"] = "http://localhost:1",
+            }).Build());
+            Services.AddHttpClient("cs").ConfigurePrimaryHttpMessageHandler(() => new SocketsHttpHandler());
+            var site = Open("/login");
+            Submit(site, "carol", "pw");
+            site.WaitForAssertion(() => Assert.Contains("出错了", site.Find(".ant-notification-notice").TextContent));
+            site.WaitForAssertion(() => Assert.Empty(site.FindAll(".ant-btn-loading")));
         }
 
         [Fact]

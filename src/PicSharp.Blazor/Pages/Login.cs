@@ -113,7 +113,15 @@ namespace PicSharp.Blazor.Pages
 
         private async Task OnFinish(EditContext editContext)
         {
-            await GetToken();
+            try
+            {
+                await GetToken();
+            }
+            catch (Exception e)
+            {
+                loading = false;
+                await Error.ProcessError(e);
+            }
         }
 
         private void OnFinishFailed(EditContext editContext)
