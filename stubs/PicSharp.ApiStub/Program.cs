@@ -6,6 +6,7 @@ using Microsoft.Extensions.DependencyInjection;
 using PicSharp.Application.Contacts;
 using PicSharp.ApiStub;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
@@ -49,7 +50,7 @@ signedIn.MapGet("/api/app/pic/count", (HttpContext http, [AsParameters] SelectPi
 signedIn.MapDelete("/api/app/pic/{id}", (HttpContext http, Guid id, Store store) => store.Remove(User(http), id));
 signedIn.MapPost("/uploadimgs/{albumId}", async (HttpContext http, Guid albumId, Store store) =>
 {
-    var answer = new System.Collections.Generic.List<object>();
+    var answer = new List<object>();
     foreach (var file in (await http.Request.ReadFormAsync()).Files.GetFiles("imgs"))
     {
         using var data = new MemoryStream();

@@ -6,6 +6,7 @@ using PicSharp.Application.Contacts;
 using PicSharp.Blazor.Auth;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Volo.Abp.DependencyInjection;
@@ -77,7 +78,7 @@ namespace PicSharp.Blazor.Shared
             {
                 // The upload endpoint answers with a collection; with several items the last one's
                 // id and thumbnail win, and an empty list leaves the file item unchanged.
-                var list = fileinfo.File.GetResponse<System.Collections.ObjectModel.Collection<ResponseModel>>();
+                var list = fileinfo.File.GetResponse<Collection<ResponseModel>>();
                 foreach (var res in list)
                 {
                     // remove parses this Id with Guid.Parse, so an item that never got a server id
@@ -97,7 +98,7 @@ namespace PicSharp.Blazor.Shared
             public string thumbUrl { get; set; }
         }
         //select下拉事件
-        private System.Collections.ObjectModel.Collection<OutputAlbumDto> albums = new System.Collections.ObjectModel.Collection<OutputAlbumDto>();
+        private Collection<OutputAlbumDto> albums = new Collection<OutputAlbumDto>();
         private void handleChange(string value)
         {
             // Only called after an album is picked, so the upload area stays hidden and has no
