@@ -70,7 +70,7 @@ namespace PicSharp.Blazor.Shared
         {
             return await pic.RemovePic(Guid.Parse(file.Id));
         }
-        private string albe_upload = "display:none";
+        private string upload_show = "display:none";
         private string UploadUrl = "";
         private void OnSingleCompleted(UploadInfo fileinfo)
         {
@@ -104,7 +104,7 @@ namespace PicSharp.Blazor.Shared
             // Only called after an album is picked, so the upload area stays hidden and has no
             // target until then.
             UploadUrl = $"{configuration.GetSection("PicUrl:Url").Value}/uploadimgs/{value}";
-            albe_upload = "display:flex;";
+            upload_show = "display:flex;";
             StateHasChanged();
         }
     }
